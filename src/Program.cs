@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
@@ -49,6 +50,14 @@ namespace KillProcesses
                             // being counted done while it may still hold its files open.
                             process.WaitForExit();
                         }
+                    }
+                    catch (Win32Exception e)
+                    {
+                        // The process could not be stopped (access denied, for example): log it
+                        // and end the run with a failure code, but keep the rest going.
+                        msg = string.Format("{0} {1} Failed to kill {2}: {3}\r\n", DateTime.Now.ToLongDateString(), DateTime.Now.ToLongTimeString(), procNameId, e.Message);
+                        File.AppendAllText(@"c:\CustomActionsLog.txt", msg);
+                        Environment.ExitCode = 1;
                     }
                     catch (Exception)
                     {

@@ -31,4 +31,26 @@ public class ProgramTests
         Assert.Single(lines, l => l.EndsWith(" Killing NavSuiteApplication"));
         Assert.Contains(lines, l => l.Contains(" Ending "));
     }
+
+    [Fact]
+    public void LogsAndFailsWhenAProcessCannotBeKilled()
+    {
+        var dir = Directory.CreateTempSubdirectory().FullName;
+        File.SetUnixFileMode(dir, (UnixFileMode)511);
+        File.Copy("/bin/sleep", Path.Combine(dir, "AppMonitor"));
+        var rootOwned = Process.Start(Path.Combine(dir, "AppMonitor"), "600");
+
+        // Run as nobody, who may not stop a process of root.
+        var run = new ProcessStartInfo("setpriv") { WorkingDirectory = dir };
+        foreach (var arg in new[] { "--reuid=65534", "--regid=65534", "--clear-groups", "dotnet", Path.Combine(AppContext.BaseDirectory, "KillProcesses.dll") })
+            run.ArgumentList.Add(arg);
+        var program = Process.Start(run);
+        Assert.True(program.WaitForExit(60000));
+        var stillRunning = !rootOwned.HasExited;
+        rootOwned.Kill();
+
+        Assert.True(stillRunning);
+        Assert.Equal(1, program.ExitCode);
+        Assert.Contains(" Failed to kill AppMonitor: ", File.ReadAllText(Path.Combine(dir, @"c:\CustomActionsLog.txt")));
+    }
 }
