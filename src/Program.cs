@@ -27,14 +27,13 @@ namespace KillProcesses
             );
             File.AppendAllText(@"c:\CustomActionsLog.txt", msg);
 
-            string[] defaultIds = { "AppMonitor", "NavSuiteApplication" };
+            string[] processNames = { "AppMonitor", "NavSuiteApplication" };
 
-            foreach (var processid in defaultIds)
+            foreach (var processName in processNames)
             {
-                var procNameId = processid;
                 // Names are matched without the ".exe" extension, and every running instance of
                 // each name is returned, so every instance is stopped.
-                var processes = Process.GetProcessesByName(procNameId);
+                var processes = Process.GetProcessesByName(processName);
                 foreach (var process in processes)
                 {
                     // A process can exit between the lookup and HasExited or Kill, which then
@@ -55,7 +54,7 @@ namespace KillProcesses
                     {
                         // The process could not be stopped (access denied, for example): log it
                         // and end the run with a failure code, but keep the rest going.
-                        msg = string.Format("{0} {1} Failed to kill {2}: {3}\r\n", DateTime.Now.ToLongDateString(), DateTime.Now.ToLongTimeString(), procNameId, e.Message);
+                        msg = string.Format("{0} {1} Failed to kill {2}: {3}\r\n", DateTime.Now.ToLongDateString(), DateTime.Now.ToLongTimeString(), processName, e.Message);
                         File.AppendAllText(@"c:\CustomActionsLog.txt", msg);
                         Environment.ExitCode = 1;
                     }
